@@ -316,12 +316,10 @@ namespace Pegasus.Client.Modules.TroubleShoot
 			// connection changes stop rerunning the checks off screen.
 			_eventAggregator.GetEvent<PubSubEvent<IConnectionStateChanged>>()
 				.Subscribe(HandleConnectionStateChanged);
+			ResetStatus();
 			// Run goes to a worker thread so the service and command-line checks do not block the
 			// UI; every icon change is marshalled back through the dispatcher.
 			Task.Factory.StartNew(() => { Run(); });
-			// ResetStatus runs right after the task starts and can race with it, so an early
-			// result from Run may be cleared again.
-			ResetStatus();
 		}
 
 		/// <summary>
@@ -410,7 +408,7 @@ namespace Pegasus.Client.Modules.TroubleShoot
 				// match too; only the local port parsed below decides the result.
 				var outputs = CommandLineExecutor.Run(string.Format("netstat -ano | findstr {0}", port))
 					.Split(seperator, StringSplitOptions.RemoveEmptyEntries);
-				Logger.LogInformation(string.Format("CheckPortAvailable command output{0}", outputs));
+				Logger.LogInformation(string.Format("CheckPortAvailable command output{0}", string.Join(Environment.NewLine, outputs)));
 
 				foreach (var output in outputs)
 				{
