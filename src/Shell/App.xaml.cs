@@ -1,4 +1,5 @@
 using System.Windows;
+using MeasureEngine;
 using Pegasus.Client.Modules.TroubleShoot;
 using Prism.Events;
 using Prism.Regions;
@@ -20,6 +21,7 @@ namespace Pegasus.Client
 			regionManager.RegisterForNavigation("TroubleShootHome",
 				() => new TroubleShootHome { DataContext = new TroubleShootViewModel(regionManager, eventAggregator) });
 			regionManager.RegisterForNavigation("PegasusDashboardView", () => new PegasusDashboardView(regionManager));
+			new InstrumentLink(eventAggregator).Start();
 			mainWindow.Show();
 			regionManager.RequestNavigate("ContentRegion", "PegasusDashboardView", result => { });
 		}
