@@ -17,6 +17,9 @@ namespace Pegasus.Client.Tests
 			Assert.Equal((true, false, false), Marks(item));
 			item.SucceedIconVisibility = true;
 			Assert.Equal((false, true, false), Marks(item));
+			// A rerun without a reset replaces the earlier mark with the waiting one.
+			item.WaitingIconVisibility = true;
+			Assert.Equal((true, false, false), Marks(item));
 			item.ErrorIconVisibility = true;
 			Assert.Equal((false, false, true), Marks(item));
 			item.ResetStatus();
