@@ -299,6 +299,8 @@ namespace Pegasus.Client.Modules.TroubleShoot
 				else
 					RunOnUIThread(() => { TroubleShootItemViewModelForMSecurity.ErrorIconVisibility = true; });
 			}
+
+			serviceControllers.ForEach(x => x.Dispose());
 		}
 
 		private void NavigateBack()
@@ -448,7 +450,7 @@ namespace Pegasus.Client.Modules.TroubleShoot
 				Logger.LogInformation("PingInstrumentIp output:" + output);
 				// The output is matched on English words, so any other wording of a failed ping
 				// counts as success.
-				if (output.Contains("failure") || output.Contains("unreachable")) return false;
+				if (output.Contains("failure") || output.Contains("unreachable") || output.Contains("timed out")) return false;
 				return true;
 			}
 			catch (Exception e)
