@@ -368,9 +368,9 @@ namespace Pegasus.Client.Modules.TroubleShoot
 		/// Invoke is synchronous, so each mark is shown before the next check starts. If there is
 		/// no dispatcher, the action is skipped silently.
 		/// </summary>
-		private void RunOnUIThread(Action T)
+		private void RunOnUIThread(Action action)
 		{
-			Application.Current.Dispatcher?.Invoke(T);
+			Application.Current.Dispatcher?.Invoke(action);
 		}
 
 		private bool CheckIpAddress()
@@ -382,15 +382,15 @@ namespace Pegasus.Client.Modules.TroubleShoot
 				Logger.LogInformation("CheckIpAddress result output:" + result);
 
 				const string expectedIpAddress = "169.254.153.2";
-				var list = Dns.GetHostEntry(Dns.GetHostName()).AddressList
+				var ipv4Addresses = Dns.GetHostEntry(Dns.GetHostName()).AddressList
 					.Where(a => a.AddressFamily == AddressFamily.InterNetwork).ToList();
-				var b = list.Exists(x => x.ToString().Equals(expectedIpAddress));
-				var b1 = result.Contains("169.254.153.1:2020");
-				var b2 = result.Contains("169.254.153.2:32020");
-				var b3 = result.Contains("ESTABLISHED");
+				var ownsExpectedIpAddress = ipv4Addresses.Exists(x => x.ToString().Equals(expectedIpAddress));
+				var listsInstrumentEndpoint = result.Contains("169.254.153.1:2020");
+				var listsLocalEndpoint = result.Contains("169.254.153.2:32020");
+				var isEstablished = result.Contains("ESTABLISHED");
 				// All four must hold: this host owns the expected IPv4 address, and netstat shows
 				// an established link between the instrument's port 2020 and local port 32020.
-				return b && b1 && b2 && b3;
+				return ownsExpectedIpAddress && listsInstrumentEndpoint && listsLocalEndpoint && isEstablished;
 			}
 			catch (Exception e)
 			{
