@@ -253,16 +253,16 @@ namespace Pegasus.Client.Modules.TroubleShoot
 			else
 				RunOnUIThread(() => { TroubleShootItemViewModelForAnalysisServer.ErrorIconVisibility = true; });
 
-			var uploadServer =
+			var dataServer =
 				serviceControllers.Find(x => x.ServiceName.Equals(DataServerServiceName));
-			if (uploadServer != null && uploadServer.Status.Equals(ServiceControllerStatus.Running))
+			if (dataServer != null && dataServer.Status.Equals(ServiceControllerStatus.Running))
 				RunOnUIThread(() => { TroubleShootItemViewModelForDataServer.SucceedIconVisibility = true; });
 			else
 				RunOnUIThread(() => { TroubleShootItemViewModelForDataServer.ErrorIconVisibility = true; });
 
-			var passwordMangementServer = serviceControllers.Find(x =>
+			var passwordManagementServer = serviceControllers.Find(x =>
 				x.ServiceName.Equals(PasswordManagementServiceName));
-			if (passwordMangementServer != null && passwordMangementServer.Status.Equals(ServiceControllerStatus.Running))
+			if (passwordManagementServer != null && passwordManagementServer.Status.Equals(ServiceControllerStatus.Running))
 				RunOnUIThread(() => { TroubleShootItemViewModelForPassword.SucceedIconVisibility = true; });
 			else
 				RunOnUIThread(() => { TroubleShootItemViewModelForPassword.ErrorIconVisibility = true; });
@@ -401,7 +401,7 @@ namespace Pegasus.Client.Modules.TroubleShoot
 
 		public bool CheckPortAvailable(int port)
 		{
-			var seperator = new[] { "\r\n" };
+			var separator = new[] { "\r\n" };
 			var portResults = new List<string>();
 			try
 			{
@@ -409,7 +409,7 @@ namespace Pegasus.Client.Modules.TroubleShoot
 				// findstr matches the number anywhere in a line, so remote ports and PIDs can
 				// match too; only the local port parsed below decides the result.
 				var outputs = CommandLineExecutor.Run(string.Format("netstat -ano | findstr {0}", port))
-					.Split(seperator, StringSplitOptions.RemoveEmptyEntries);
+					.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 				Logger.LogInformation(string.Format("CheckPortAvailable command output{0}", string.Join(Environment.NewLine, outputs)));
 
 				foreach (var output in outputs)
