@@ -305,11 +305,7 @@ namespace Pegasus.Client.Modules.TroubleShoot
 
 		private void NavigateBack()
 		{
-			_regionManager.RequestNavigate("ContentRegion", "PegasusDashboardView", nr =>
-			{
-				var navigationError = nr.Error;
-				var navigationResult = nr.Result;
-			});
+			_regionManager.RequestNavigate("ContentRegion", "PegasusDashboardView", nr => { });
 		}
 
 		public void OnNavigatedTo(NavigationContext navigationContext)
@@ -465,8 +461,7 @@ namespace Pegasus.Client.Modules.TroubleShoot
 		/// </summary>
 		private bool CheckInstrumentConnected()
 		{
-			var stateUtility = ConnectionState.Current;
-			return stateUtility.IsInstrumentConnected;
+			return ConnectionState.Current.IsInstrumentConnected;
 		}
 	}
 }
