@@ -34,8 +34,7 @@ namespace Prism.Regions
 		{
 			if (!_regions.TryGetValue(regionName, out var region) || !_viewFactories.TryGetValue(source, out var createView))
 			{
-				navigationCallback(new NavigationResult(false,
-					new ArgumentException($"No region '{regionName}' or view '{source}' is registered.")));
+				navigationCallback(new NavigationResult());
 				return;
 			}
 
@@ -46,7 +45,7 @@ namespace Prism.Regions
 			((region.Content as FrameworkElement)?.DataContext as INavigationAware)?.OnNavigatedFrom(navigationContext);
 			region.Content = view;
 			(view.DataContext as INavigationAware)?.OnNavigatedTo(navigationContext);
-			navigationCallback(new NavigationResult(true, null));
+			navigationCallback(new NavigationResult());
 		}
 	}
 
@@ -63,13 +62,5 @@ namespace Prism.Regions
 
 	public class NavigationResult
 	{
-		public NavigationResult(bool result, Exception error)
-		{
-			Result = result;
-			Error = error;
-		}
-
-		public bool Result { get; }
-		public Exception Error { get; }
 	}
 }
